@@ -8,7 +8,7 @@ using KEdDocenBD.ServiceReference;
 
 namespace KEdDocenWCF
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class ServidorAplicacion : IKEdDocenWCF
     {
         static readonly Dictionary<string, List<object>> filas = new Dictionary<string, List<object>>();
@@ -55,7 +55,7 @@ namespace KEdDocenWCF
             {
                 if (!filas.ContainsKey(ProviderName))
                     filas[ProviderName] = new List<object>();
-                filas[ProviderName].AddRange(Delta as object[] ?? new[] { Delta });
+                filas[ProviderName].Add(Delta);
             }
             ErrorCount = 0;
             return null;
