@@ -36,13 +36,13 @@ namespace Tests
             this.servidor = servidor;
         }
 
-        KEdDocen Conectar(string usuario = "ana", string clave = "secreto")
+        KEdDocen Conectar(string usuario = "ana")
         {
             KEdDocen kEdDocen = new KEdDocen();
             kEdDocen.Set_Appserver("localhost:8735", "KEdDocen");
             object datosSalida;
             string error;
-            Assert.Equal(0, kEdDocen.ProgramLogin(new object[] { usuario, clave }, out datosSalida, out error));
+            Assert.Equal(0, kEdDocen.ProgramLogin(new object[] { usuario, "secreto" }, out datosSalida, out error));
             return kEdDocen;
         }
 
