@@ -58,6 +58,16 @@ namespace Tests
             Assert.Equal("", error);
             Assert.Equal(1, kEdDocen.ProgramLogin(new object[] { "ana", "" }, out datosSalida, out error));
             Assert.Equal("Usuario o contraseña vacíos", error);
+            servidor.Host.Close();
+            try
+            {
+                Assert.Equal(1, kEdDocen.ProgramLogin(new object[] { "ana", "secreto" }, out datosSalida, out error));
+                Assert.NotEqual("", error);
+            }
+            finally
+            {
+                servidor.Host = ServidorAplicacion.Iniciar(ServidorFixture.Direccion);
+            }
         }
 
         [Fact]
