@@ -424,9 +424,8 @@ namespace KEdDocenBD
         {
             try
             {
-                object[] pArrProgramaVar = (object[])pDataIN;
-                int rst = com.GenerarRMT( pArrProgramaVar);
-                return rst;
+                object[] pDataINVar = (object[])pDataIN;
+                return com.GenerarRMT( pDataINVar);
             }
             catch (System.ServiceModel.FaultException ex)
             {
