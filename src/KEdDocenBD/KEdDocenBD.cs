@@ -475,9 +475,9 @@ namespace KEdDocenBD
             try
             {
                 object[] pDataINVar = (object[])pDataIN;
-                object[] pDataOUt;
-                int rst = com.EjecutarSQL(pDataINVar, out pDataOUt, out pStError);
-                pDataOUT = pDataOUt;
+                object[] pDataOUT_varReturn;
+                int rst = com.EjecutarSQL(pDataINVar, out pDataOUT_varReturn, out pStError);
+                pDataOUT = pDataOUT_varReturn;
                 return rst;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -488,18 +488,18 @@ namespace KEdDocenBD
             {
                 InicializaServer();
                 object[] pDataINVar = (object[])pDataIN;
-                object[] pDataOUt;
-                int rst = com.EjecutarSQL(pDataINVar, out pDataOUt, out pStError);
-                pDataOUT = pDataOUt;
+                object[] pDataOUT_varReturn;
+                int rst = com.EjecutarSQL(pDataINVar, out pDataOUT_varReturn, out pStError);
+                pDataOUT = pDataOUT_varReturn;
                 return rst;
             }
             catch (System.TimeoutException)
             {
                 InicializaServer();
                 object[] pDataINVar = (object[])pDataIN;
-                object[] pDataOUt;
-                int rst = com.EjecutarSQL(pDataINVar, out pDataOUt, out pStError);
-                pDataOUT = pDataOUt;
+                object[] pDataOUT_varReturn;
+                int rst = com.EjecutarSQL(pDataINVar, out pDataOUT_varReturn, out pStError);
+                pDataOUT = pDataOUT_varReturn;
                 return rst;
             }
             catch (Exception ex)
