@@ -121,17 +121,17 @@ namespace KEdDocenBD
 
 		public object AS_DataRequest(string ProviderName, object Data)
 		{
-			object[] arrayParams;
+			object[] arrayData;
 			if (!(Data is DBNull))
-				arrayParams = (object[])Data;
+				arrayData = (object[])Data;
 			else
 			{
-				arrayParams = new object[1];
-				arrayParams[0] = "";
+				arrayData = new object[1];
+				arrayData[0] = "";
 			}
 			try
 			{
-				return com.AS_DataRequest(ProviderName, arrayParams);
+				return com.AS_DataRequest(ProviderName, arrayData);
 			}
 			catch (System.ServiceModel.FaultException ex)
 			{
@@ -140,7 +140,7 @@ namespace KEdDocenBD
 			catch (System.ServiceModel.CommunicationException)
 			{
 				InicializaServer();
-				return com.AS_DataRequest(ProviderName, arrayParams);
+				return com.AS_DataRequest(ProviderName, arrayData);
 			}
 			catch (System.TimeoutException ex)
 			{
