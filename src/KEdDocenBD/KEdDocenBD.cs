@@ -12,7 +12,7 @@ namespace KEdDocenBD
 	[ComVisible(true)]
 	public interface IKEdDocen
 	{
-		void Set_Appserver(string valueA, string valueB);
+		void Set_Appserver(string pStServidor, string pStServicio);
 		int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
 		int Generic(object pDataIN, out object pDataOUT);
 		DateTime BuscarFechaServidor();
@@ -33,8 +33,8 @@ namespace KEdDocenBD
 		private object g_data_in;
 		private object g_data_out;
 		private string g_Txterror;
-		private string g_valueA;
-		private string g_valueB;
+		private string g_servidor;
+		private string g_servicio;
 		readonly string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
 		#region Appserver Members
@@ -255,16 +255,16 @@ namespace KEdDocenBD
 
 		private void InicializaServer()
 		{
-			Set_Appserver(g_valueA, g_valueB);
+			Set_Appserver(g_servidor, g_servicio);
 			if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
 				throw new COMException(g_Txterror);
 		}
 
-		public void Set_Appserver(string valueA, string valueB)
+		public void Set_Appserver(string pStServidor, string pStServicio)
 		{
-			g_valueA = valueA;
-			g_valueB = valueB;
-			com = new KactusDiscovery.ServiceWrapper<KEdDocenBD.ServiceReference.IKEdDocenWCF>(valueA, valueB).Channel;
+			g_servidor = pStServidor;
+			g_servicio = pStServicio;
+			com = new KactusDiscovery.ServiceWrapper<KEdDocenBD.ServiceReference.IKEdDocenWCF>(pStServidor, pStServicio).Channel;
 
 		}
 

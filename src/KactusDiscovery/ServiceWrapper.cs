@@ -2,14 +2,14 @@ using System.ServiceModel;
 
 namespace KactusDiscovery
 {
-    // Abre el canal WCF (net.tcp, sin seguridad de transporte) hacia el servicio valueB del servidor de aplicaciones valueA (host:puerto).
+    // Abre el canal WCF (net.tcp, sin seguridad de transporte) hacia el servicio pStServicio del servidor de aplicaciones pStServidor (host:puerto).
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string pStServidor, string pStServicio)
         {
-            Channel = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + "/" + valueB)).CreateChannel();
+            Channel = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + pStServidor + "/" + pStServicio)).CreateChannel();
         }
     }
 }
