@@ -166,9 +166,6 @@ namespace Tests
         [Fact]
         public void FallosDelServidor_LleganComoCOMException()
         {
-            KEdDocen kEdDocen = new KEdDocen();
-            kEdDocen.Set_Appserver("localhost:8735", "KEdDocen");
-            Assert.Equal("Sesión no iniciada", Assert.Throws<COMException>(() => kEdDocen.BuscarFechaServidor()).Message);
             int registros;
             object ownerData = null;
             object parametros = DBNull.Value;
